@@ -15,7 +15,7 @@ using System.Net.Mail;
 
 using System.IO;
 using System.Drawing;
-using UniSigner.Logger;
+using Logger;
 using System.Security.Cryptography.Xml;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -5,7 +5,7 @@ using System.Net;
 using System.Collections.Specialized;
 using System.Web;
 using System.Windows.Forms;
-using UniSigner.Logger;
+using Logger;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 namespace UniSigner
@@ -68,10 +68,10 @@ namespace UniSigner
                     while ((bytesRead = stream.Read(buffer, 0, 1024 * 1024)) != 0)
                     {
 
-                        if (File.Exists(Util.GetBaseFolder() + "/split/" + "temp_" + Convert.ToString(numPackage) + ".bin"))
-                            File.Delete(Util.GetBaseFolder() + "/split/" + "temp_" + Convert.ToString(numPackage) + ".bin");
+                        if (File.Exists(Log.GetBaseFolder() + "/split/" + "temp_" + Convert.ToString(numPackage) + ".bin"))
+                            File.Delete(Log.GetBaseFolder() + "/split/" + "temp_" + Convert.ToString(numPackage) + ".bin");
 
-                        using (FileStream writer = new FileStream(Util.GetBaseFolder() + "/split/" + "temp_" + Convert.ToString(numPackage) + ".bin", FileMode.Create, FileAccess.Write))
+                        using (FileStream writer = new FileStream(Log.GetBaseFolder() + "/split/" + "temp_" + Convert.ToString(numPackage) + ".bin", FileMode.Create, FileAccess.Write))
                         {
                             writer.Write(buffer, 0, bytesRead);
 
@@ -93,7 +93,7 @@ namespace UniSigner
 
             Log.println("Upload pack " + currentPackage);
 
-            File.Move(Util.GetBaseFolder() + "/split/" + "temp_" + currentPackage + ".bin", Util.GetBaseFolder() + "/split/" + realFileName);
+            File.Move(Log.GetBaseFolder() + "/split/" + "temp_" + currentPackage + ".bin", Log.GetBaseFolder() + "/split/" + realFileName);
 
             // Initialize WebClient
             WebClient client = new WebClient();
@@ -105,7 +105,7 @@ namespace UniSigner
                 new Uri(Request.UploadHandleUrl
                         + "&auth=" + HttpUtility.UrlEncode(Request.Auth.ToString())
                         + "&previous=" + HttpUtility.UrlEncode(dataAfterUpload)),
-                        Util.GetBaseFolder() + "/split/" + realFileName);
+                        Log.GetBaseFolder() + "/split/" + realFileName);
 
         }
 
@@ -118,7 +118,7 @@ namespace UniSigner
             string result = null;
             try
             {
-                File.Delete(Util.GetBaseFolder() + "/split/" + realFileName);
+                File.Delete(Log.GetBaseFolder() + "/split/" + realFileName);
 
                 returnBytes = e.Result;
 
