@@ -24,6 +24,7 @@ namespace UniSign
             this.đăngKýChứngChỉToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.kýSaoYThưMụcToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.kýSốTệpTinToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.cấuHìnhToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.giớiThiệuToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.toolStripMenuItem1 = new System.Windows.Forms.ToolStripSeparator();
             this.thoátToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -47,6 +48,7 @@ namespace UniSign
             this.đăngKýChứngChỉToolStripMenuItem,
             this.kýSaoYThưMụcToolStripMenuItem,
             this.kýSốTệpTinToolStripMenuItem,
+            this.cấuHìnhToolStripMenuItem,
             this.giớiThiệuToolStripMenuItem,
             this.toolStripMenuItem1,
             this.thoátToolStripMenuItem});
@@ -74,6 +76,13 @@ namespace UniSign
             this.kýSốTệpTinToolStripMenuItem.Size = new System.Drawing.Size(200, 24);
             this.kýSốTệpTinToolStripMenuItem.Text = "Ký số tệp tin...";
             this.kýSốTệpTinToolStripMenuItem.Click += new System.EventHandler(this.kýSốTệpTinToolStripMenuItem_Click);
+            // 
+            // cấuHìnhToolStripMenuItem
+            // 
+            this.cấuHìnhToolStripMenuItem.Name = "cấuHìnhToolStripMenuItem";
+            this.cấuHìnhToolStripMenuItem.Size = new System.Drawing.Size(200, 24);
+            this.cấuHìnhToolStripMenuItem.Text = "Cấu hình...";
+            this.cấuHìnhToolStripMenuItem.Click += new System.EventHandler(this.cấuHìnhToolStripMenuItem_Click);
             // 
             // giớiThiệuToolStripMenuItem
             // 
@@ -129,6 +138,7 @@ namespace UniSign
         private System.Windows.Forms.ContextMenuStrip contextMenuStrip;
         private System.Windows.Forms.ToolStripMenuItem thoátToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem giớiThiệuToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem cấuHìnhToolStripMenuItem;
         private System.Windows.Forms.ToolStripSeparator toolStripMenuItem1;
         private System.Windows.Forms.ToolStripMenuItem đăngKýChứngChỉToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem kýSốTệpTinToolStripMenuItem;

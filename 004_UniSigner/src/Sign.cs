@@ -148,6 +148,40 @@ namespace UniSigner
             signer.SignDetached(pk, chain, null, null, null, 0, subfilter);
         }
 
+        private static void SignPDF(Dictionary<string, string> config, PdfReader src, PdfSigner signer, X509Certificate[] chain, IExternalSignature pk, String digestAlgorithm,
+            PdfSigner.CryptoStandard subfilter, String reason, String location, int x, int y, int width, int height, int page)
+        {
+            Rectangle rect = new Rectangle(x, y, width, height);
+            PdfSignatureAppearance appearance = signer.GetSignatureAppearance();
+            appearance.SetRenderingMode(PdfSignatureAppearance.RenderingMode.DESCRIPTION).
+                SetReasonCaption("Lý do: ").
+                SetReason(reason).
+                SetLocationCaption("Địa điểm: ").
+                SetLocation(location).
+                SetReuseAppearance(false).
+                SetPageRect(rect).
+                SetPageNumber(page);
+            if (config.ContainsKey("text"))
+                appearance.SetLayer2Text(config["text"]);
+            signer.SignDetached(pk, chain, null, null, null, 0, subfilter);
+        }
+
+        /// <summary>
+        /// Dấu sao y: ba dòng chữ trong khung ở góc trên bên phải trang 1
+        /// </summary>
+        private static void SignPDF(PdfReader src, PdfSigner signer, X509Certificate[] chain, IExternalSignature pk, String digestAlgorithm,
+            PdfSigner.CryptoStandard subfilter, String text1, String text2, String text3, SizeF pageSize)
+        {
+            Rectangle rect = new Rectangle(pageSize.Width - 220, pageSize.Height - 80, 200, 60);
+            PdfSignatureAppearance appearance = signer.GetSignatureAppearance();
+            appearance.SetRenderingMode(PdfSignatureAppearance.RenderingMode.DESCRIPTION).
+                SetLayer2Text(text1 + "\n" + text2 + "\n" + text3).
+                SetReuseAppearance(false).
+                SetPageRect(rect).
+                SetPageNumber(1);
+            signer.SignDetached(pk, chain, null, null, null, 0, subfilter);
+        }
+
         /// <summary>
         /// Verifies all the signatures in a file
         /// </summary>
