@@ -192,6 +192,7 @@ namespace UniSign
             {
                 openFileDialog1.Filter = "Word File|*.docx;*.doc";
                 openFileDialog1.RestoreDirectory = true;
+                openFileDialog1.FileName = "";
                 // TopMost keeps the form in front so the file dialog is not hidden behind other
                 // windows.
                 TopMost = true;
@@ -293,10 +294,12 @@ namespace UniSign
                     File.Move(f.FullName, folderBrowserDialog.SelectedPath + "/signed/" + f.Name);
                 }
 
-                // Resets the certificate kept from the last signing once the batch is done.
+                // Resets and forgets the certificate kept from the last signing once the batch is done,
+                // so the next batch picks one again.
                 if (Sign.lastCert != null)
                 {
                     Sign.lastCert.Reset();
+                    Sign.lastCert = null;
                 }
             }
         }
