@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Drawing;
 using System.Diagnostics;
+using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
@@ -63,7 +63,7 @@ namespace Tests
             return text.Split(new[] { part }, StringSplitOptions.None).Length - 1;
         }
 
-        // Shows the form as FormMain does, without a person: Load runs, then the "Ký số" button when one is given.
+        // Shows the form (FormMain shows it modally) and clicks "Ký số" where a person would.
         static void RunForm(SignPDFForm form, bool clickSign)
         {
             form.Show();
