@@ -56,36 +56,11 @@ namespace UniSign
             res.ContentType = "application/json; charset=utf-8";
             res.AddHeader("Access-Control-Allow-Origin", "*");
             res.AddHeader("Access-Control-Allow-Headers", "Content-Type");
-            JObject response = new JObject();
-            string[] values = null;
             try
             {
                 if (context.Request.HttpMethod != "OPTIONS")
                 {
-                    string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
-                    SignRequest request = new SignRequest(JObject.Parse(body.Trim() == "" ? "{}" : body));
-                    switch (context.Request.Url.AbsolutePath)
-                    {
-                        case "/xacthuc": form.ShowFormXacThuc(request, response); break;
-                        case "/kyso": form.ShowFormKySo(request, response); break;
-                        case "/importexcel": form.ImportExcel(request, response); break;
-                        case "/openword": form.OpenWord(request, response); break;
-                        case "/publickey": values = form.GetPublicKeyInfo(); break;
-                        case "/publickeywithsign": values = form.GetPublicKeyInfoWithSign(); break;
-                        case "/signxml": values = form.SignToXML(request.Data, request.Option != null && (bool?)request.Option["onlyGetSignature"] == true); break;
-                        default: res.StatusCode = 404; break;
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                Log.println(ex.ToString());
-            }
-            try
-            {
-                if (context.Request.HttpMethod != "OPTIONS")
-                {
-                    byte[] answer = Encoding.UTF8.GetBytes(values != null ? JsonConvert.SerializeObject(values) : response.ToString(Formatting.None));
+                    byte[] answer = Encoding.UTF8.GetBytes(Call(context.Request, res));
                     res.ContentLength64 = answer.Length;
                     res.OutputStream.Write(answer, 0, answer.Length);
                 }
@@ -95,6 +70,35 @@ namespace UniSign
             {
                 Log.println(ex.Message);
             }
+        }
+
+        /// <summary>
+        /// Gọi hàm của FormMain theo đường dẫn; khi hàm lỗi vẫn trả về response như nó đang có.
+        /// </summary>
+        private string Call(HttpListenerRequest req, HttpListenerResponse res)
+        {
+            JObject response = new JObject();
+            try
+            {
+                string body = new StreamReader(req.InputStream, Encoding.UTF8).ReadToEnd();
+                SignRequest request = new SignRequest(JObject.Parse(body.Trim() == "" ? "{}" : body));
+                switch (req.Url.AbsolutePath)
+                {
+                    case "/xacthuc": form.ShowFormXacThuc(request, response); break;
+                    case "/kyso": form.ShowFormKySo(request, response); break;
+                    case "/importexcel": form.ImportExcel(request, response); break;
+                    case "/openword": form.OpenWord(request, response); break;
+                    case "/publickey": return JsonConvert.SerializeObject(form.GetPublicKeyInfo());
+                    case "/publickeywithsign": return JsonConvert.SerializeObject(form.GetPublicKeyInfoWithSign());
+                    case "/signxml": return JsonConvert.SerializeObject(form.SignToXML(request.Data, request.Option != null && (bool?)request.Option["onlyGetSignature"] == true));
+                    default: res.StatusCode = 404; break;
+                }
+            }
+            catch (Exception ex)
+            {
+                Log.println(ex.ToString());
+            }
+            return response.ToString(Formatting.None);
         }
     }
 }
