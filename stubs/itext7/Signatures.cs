@@ -70,8 +70,8 @@ namespace iText.Signatures
             }
             sap.Layer2Text = Layer2Text ?? "Digitally signed by " + PdfPkcs7.GetSubjectFields(signCert).GetField("CN")
                 + "\nDate: " + DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss zzz")
-                + (Reason == "" ? "" : "\n" + ReasonCaption + Reason)
-                + (Location == "" ? "" : "\n" + LocationCaption + Location);
+                + (string.IsNullOrEmpty(Reason) ? "" : "\n" + ReasonCaption + Reason)
+                + (string.IsNullOrEmpty(Location) ? "" : "\n" + LocationCaption + Location);
             foreach (string font in new[] { Environment.GetFolderPath(Environment.SpecialFolder.Fonts) + "/arial.ttf", "/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf" })
             {
                 if (File.Exists(font))
