@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
@@ -58,6 +58,13 @@ namespace Tests
             return output.ToString();
         }
 
+        // The digest of the file's last signature.
+        static string HashOf(string path)
+        {
+            var fields = new iTextSharp.text.pdf.PdfReader(path).AcroFields;
+            return fields.VerifySignature(fields.GetSignatureNames().Last()).GetHashAlgorithm();
+        }
+
         static int Count(string text, string part)
         {
             return text.Split(new[] { part }, StringSplitOptions.None).Length - 1;
@@ -89,6 +96,7 @@ namespace Tests
             Assert.Contains("Integrity check OK? True", Verify(dest));
             var reader = new iTextSharp.text.pdf.PdfReader(dest);
             Assert.Equal("Phê duyệt", reader.AcroFields.VerifySignature(reader.AcroFields.GetSignatureNames()[0]).Reason);
+            Assert.Equal("SHA256", HashOf(dest));
         }
 
         [Fact]
@@ -105,11 +113,36 @@ namespace Tests
 
             RunForm(new SignPDFForm(true, request, response), true);
 
-            string report = Verify(Path.Combine(folder, "picture.once.signed.pdf"));
+            string signedTwice = Path.Combine(folder, "picture.once.signed.pdf");
+            string report = Verify(signedTwice);
             Assert.Equal("ok", (string)response["status"]);
             Assert.Equal(2, Count(report, "Integrity check OK? True"));
             Assert.Contains("Document revision: 2 of 2", report);
             Assert.Contains("Signature covers whole document: False", report);
+            Assert.Equal("SHA256", HashOf(signedTwice));
+
+            // The picture field is always named "sig": a second picture signature fails, and must not leave a file behind.
+            JObject again = new JObject();
+            RunForm(new SignPDFForm(true, new SignRequest(JObject.FromObject(new { fileInput = signedTwice, data = request.Data })), again), true);
+            Assert.Equal("notok", (string)again["status"]);
+            Assert.False(File.Exists(Path.ChangeExtension(signedTwice, ".signed.pdf")));
+        }
+
+        // Without a timestamp the certificate is checked at the signature's own signing time.
+        [Fact]
+        public void VerifyChecksTheCertificateAtTheSigningTime()
+        {
+            X509Store store = new X509Store("MY", StoreLocation.CurrentUser);
+            store.Open(OpenFlags.OpenExistingOnly);
+            X509Certificate2 cert = store.Certificates[0];
+            store.Close();
+            string dest = Path.Combine(folder, "dated.signed.pdf");
+            var stamper = iTextSharp.text.pdf.PdfStamper.CreateSignature(new iTextSharp.text.pdf.PdfReader(MakePdf("dated.pdf")), new FileStream(dest, FileMode.Create), '\0');
+            stamper.SignatureAppearance.SignDate = cert.NotBefore.AddDays(-1);
+            iTextSharp.text.pdf.security.MakeSignature.SignDetached(stamper.SignatureAppearance, new iTextSharp.text.pdf.security.X509Certificate2Signature(cert, "SHA-256"),
+                new[] { new Org.BouncyCastle.X509.X509CertificateParser().ReadCertificate(cert.RawData) }, null, null, null, 0, iTextSharp.text.pdf.security.CryptoStandard.Cms);
+
+            Assert.Contains("The certificate wasn't valid yet at the time of signing.", Verify(dest));
         }
 
         // A local server that stores what is uploaded and answers the part's number and the previous answer.
@@ -169,6 +202,7 @@ namespace Tests
                 string dest = Path.Combine(folder, "saoy.signed.pdf");
                 Assert.Equal(dest, (string)response["fileSignedInDisk"]);
                 Assert.Contains("Integrity check OK? True", Verify(dest));
+                Assert.Equal("SHA256", HashOf(dest));
                 Assert.Single(received);
                 Assert.Equal(1, (int)response["data"]["part"]);
                 Assert.True((int)response["data"]["bytes"] > new FileInfo(dest).Length);
@@ -209,6 +243,10 @@ namespace Tests
             signed.LoadXml((XmlElement)doc.GetElementsByTagName("Signature", SignedXml.XmlDsigNamespaceUrl)[0]);
             Assert.True(signed.CheckSignature());
             Assert.Contains("CN=UniSign Test Signer", answer[1]);
+
+            // A failure answers empty, and its cause is in the log.
+            Assert.Equal(new[] { "" }, Sign.SignToXML("không phải xml", false));
+            Assert.Contains("XmlException", File.ReadAllText(Log.GetBaseFolder() + "/log.txt"));
         }
 
         [Fact]

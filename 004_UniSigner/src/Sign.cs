@@ -48,14 +48,21 @@ namespace UniSigner
 
                     X509Certificate[] chain = new X509Certificate[1];
                     chain[0] = new X509CertificateParser().ReadCertificate(signers[0].RawData);
-                    IExternalSignature pks = new X509Certificate2Signature(signers[0], "SHA-1");
-                    PdfReader r = new PdfReader(src);
-                    PdfSigner signer = new PdfSigner(r, new FileStream(dest, FileMode.Create), new StampingProperties().UseAppendMode());
-                    SignPDF(r, signer, chain, pks, "SHA-256", PdfSigner.CryptoStandard.CMS, picture, x, y, 100, 100,  page);
+                    IExternalSignature pks = new X509Certificate2Signature(signers[0], "SHA-256");
+                    using (PdfReader r = new PdfReader(src))
+                    using (FileStream os = new FileStream(dest, FileMode.Create))
+                    {
+                        PdfSigner signer = new PdfSigner(r, os, new StampingProperties().UseAppendMode());
+                        SignPDF(r, signer, chain, pks, "SHA-256", PdfSigner.CryptoStandard.CMS, picture, x, y, 100, 100,  page);
+                    }
                     signers[0].Reset();
                 }
             }
-            catch (Exception ex) { }
+            catch (Exception ex)
+            {
+                Log.println(ex.ToString());
+                File.Delete(dest);
+            }
         }
 
         public static void SignPDF(Dictionary<string,string> config,
@@ -79,12 +86,14 @@ namespace UniSigner
                 {
                     chains.Add(new X509CertificateParser().ReadCertificate(ele.Certificate.RawData));
                 }
-                IExternalSignature pks = new X509Certificate2Signature(signers[0], "SHA-1");
-                PdfReader r = new PdfReader(src);
-                PdfSigner signer = new PdfSigner(r, new FileStream(dest, FileMode.Create), new StampingProperties());
-                SignPDF(config, r, signer, chains.ToArray(), pks, "SHA-256", PdfSigner.CryptoStandard.CMS, reason, location, x, y, width, height, page);
+                IExternalSignature pks = new X509Certificate2Signature(signers[0], "SHA-256");
+                using (PdfReader r = new PdfReader(src))
+                using (FileStream os = new FileStream(dest, FileMode.Create))
+                {
+                    PdfSigner signer = new PdfSigner(r, os, new StampingProperties());
+                    SignPDF(config, r, signer, chains.ToArray(), pks, "SHA-256", PdfSigner.CryptoStandard.CMS, reason, location, x, y, width, height, page);
+                }
                 signers[0].Reset();
-                r.Close();
             }
            
         }
@@ -119,11 +128,13 @@ namespace UniSigner
                 {
                     chains.Add(new X509CertificateParser().ReadCertificate(ele.Certificate.RawData));
                 }
-                IExternalSignature pks = new X509Certificate2Signature(lastCert, "SHA-1");
-                PdfReader r = new PdfReader(src);
-                PdfSigner signer = new PdfSigner(r, new FileStream(dest, FileMode.Create), new StampingProperties());
-                SignPDF(r, signer, chains.ToArray(), pks, "SHA-256", PdfSigner.CryptoStandard.CMS,  text1, text2, text3,  pageSize);
-                r.Close();
+                IExternalSignature pks = new X509Certificate2Signature(lastCert, "SHA-256");
+                using (PdfReader r = new PdfReader(src))
+                using (FileStream os = new FileStream(dest, FileMode.Create))
+                {
+                    PdfSigner signer = new PdfSigner(r, os, new StampingProperties());
+                    SignPDF(r, signer, chains.ToArray(), pks, "SHA-256", PdfSigner.CryptoStandard.CMS,  text1, text2, text3,  pageSize);
+                }
             }
 
         }
@@ -198,6 +209,7 @@ namespace UniSigner
                 System.Console.WriteLine("===== " + name + " =====");
                 VerifySignature(su, name);
             }
+            pdfDoc.Close();
         }
 
         /// <summary>
@@ -212,7 +224,7 @@ namespace UniSigner
             X509Certificate[] certs = pkcs7.GetSignCertificateChain();
             DateTime signDate = pkcs7.GetTimeStampDate();
             if (signDate.Year == 9999 || signDate.Year == 1)
-                signDate = DateTime.Now;
+                signDate = pkcs7.GetSignDate();
             IList<VerificationException> errors = CertificateVerification.VerifyCertificates(certs, ks, signDate);
             if (errors.Count == 0)
             {
@@ -220,7 +232,7 @@ namespace UniSigner
             }
             else
             {
-                System.Console.WriteLine(errors);
+                System.Console.WriteLine(String.Join("\n", errors.Select(error => error.Message)));
             }
 
             for (int i = 0; i < certs.Length; i++)
@@ -382,7 +394,10 @@ namespace UniSigner
 
                 }
             }
-            catch (Exception ex) { }
+            catch (Exception ex)
+            {
+                Log.println(ex.ToString());
+            }
             return new string[] { "", "" ,""};
         }
 
@@ -436,7 +451,10 @@ namespace UniSigner
                     return new string[] { signatureCertificate, signers[0].Subject, x509KeyInfo.GetXml().OuterXml};
                 }
             }
-            catch (Exception ex) { }
+            catch (Exception ex)
+            {
+                Log.println(ex.ToString());
+            }
             return new string[] {""};
         }
     }

@@ -43,11 +43,12 @@ namespace iText.Kernel.Pdf
 {
     using iText.Kernel.Geom;
 
-    public class PdfReader
+    public class PdfReader : System.IDisposable
     {
         internal readonly iTextSharp.text.pdf.PdfReader Reader;
         public PdfReader(string filename) { Reader = new iTextSharp.text.pdf.PdfReader(filename); }
         public void Close() { Reader.Close(); }
+        public void Dispose() { Close(); }
     }
 
     public class StampingProperties

@@ -115,6 +115,7 @@ namespace iText.Signatures
 
         public X509Certificate[] GetSignCertificateChain() { return pkcs7.SignCertificateChain; }
         public DateTime GetTimeStampDate() { return pkcs7.TimeStampToken == null ? DateTime.MaxValue : pkcs7.TimeStampDate; }
+        public DateTime GetSignDate() { return pkcs7.SignDate; }
         public BasicOcspResp GetOcsp() { return pkcs7.Ocsp; }
         public ICollection<X509Crl> GetCRLs() { return pkcs7.CrLs == null ? null : pkcs7.CrLs.Cast<X509Crl>().ToList(); }
 
