@@ -111,6 +111,7 @@ namespace UniSigner
 
         private void c_UploadFileCompleted1(object sender, UploadFileCompletedEventArgs e)
         {
+            ((WebClient)sender).Dispose();
 
             byte[] returnBytes = null;
 
@@ -150,6 +151,7 @@ namespace UniSigner
 
         private void c_UploadFileCompleted(object sender, UploadFileCompletedEventArgs e)
         {
+            ((WebClient)sender).Dispose();
 
             byte[] returnBytes = null;
 
@@ -176,7 +178,7 @@ namespace UniSigner
         {
 
 
-            if (e.ProgressPercentage > 0 && e.ProgressPercentage <= 100)
+            if (e.ProgressPercentage >= 0 && e.ProgressPercentage <= 100)
             {
                 progressBar.Value = e.ProgressPercentage;
 
