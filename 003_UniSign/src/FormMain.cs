@@ -233,10 +233,8 @@ namespace UniSign
         /// </summary>
         private void kyThuMuc(SignRequest request, JObject response)
         {
-            folderBrowserDialog.ShowDialog();
-            // Nothing happens when the folder has no info.csv, including when the dialog is
-            // cancelled.
-            if (File.Exists(folderBrowserDialog.SelectedPath + "/info.csv"))
+            // Nothing happens when the dialog is cancelled or the folder has no info.csv.
+            if (folderBrowserDialog.ShowDialog() == DialogResult.OK && File.Exists(folderBrowserDialog.SelectedPath + "/info.csv"))
             {
                 // The jwt is read once before the loop, because signReq.Auth is replaced on every
                 // row and may be the same object as request.Auth.
