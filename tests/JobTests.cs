@@ -267,7 +267,7 @@ namespace Tests
 
     public class ProgramJobs
     {
-        static string bin = AppDomain.CurrentDomain.BaseDirectory;
+        static string bin = Path.GetDirectoryName(typeof(ProgramJobs).Assembly.Location);
         static string hostsFolder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "unisign-hosts-" + Guid.NewGuid())).FullName;
 
         static Process Start(string arguments)
