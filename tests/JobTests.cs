@@ -310,6 +310,20 @@ namespace Tests
             Assert.Single(File.ReadAllLines(hostsFolder + "/hosts"), line => line == "127.0.0.1 uniplugin.brinotia.vn");
         }
 
+        // /openword: cancelling the file dialog answers notok.
+        [Fact]
+        public void OpenWordCancelledAnswersNotOk()
+        {
+            UniSign.FormMain form = new UniSign.FormMain(new string[0]);
+            JObject response = new JObject();
+            System.Windows.Forms.Timer cancel = new System.Windows.Forms.Timer { Interval = 500 };
+            cancel.Tick += (sender, e) => Application.OpenForms.Cast<Form>().Where(open => open != form).ToList().ForEach(open => open.DialogResult = DialogResult.Cancel);
+            cancel.Start();
+            Assert.ThrowsAny<Exception>(() => form.OpenWord(new SignRequest(new JObject()), response));
+            cancel.Stop();
+            Assert.Equal("notok", (string)response["status"]);
+        }
+
         [Fact]
         public void LogAppendsToTheBaseFolder()
         {
