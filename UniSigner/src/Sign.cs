@@ -44,8 +44,6 @@ namespace UniSigner
                 if (signers.Count == 1)
                 {
 
-                    byte[] signData = signers[0].RawData;
-
                     X509Certificate[] chain = new X509Certificate[1];
                     chain[0] = new X509CertificateParser().ReadCertificate(signers[0].RawData);
                     IExternalSignature pks = new X509Certificate2Signature(signers[0], "SHA-256");
@@ -80,9 +78,9 @@ namespace UniSigner
             if (signers.Count == 1)
             {
                 IList<X509Certificate> chains = new List<X509Certificate>();
-                X509Chain tmp = new X509Chain();
-                tmp.Build(signers[0]);
-                foreach(X509ChainElement ele in tmp.ChainElements)
+                X509Chain x509Chain = new X509Chain();
+                x509Chain.Build(signers[0]);
+                foreach(X509ChainElement ele in x509Chain.ChainElements)
                 {
                     chains.Add(new X509CertificateParser().ReadCertificate(ele.Certificate.RawData));
                 }
@@ -122,9 +120,9 @@ namespace UniSigner
             if (lastCert != null)
             {
                 IList<X509Certificate> chains = new List<X509Certificate>();
-                X509Chain tmp = new X509Chain();
-                tmp.Build(lastCert);
-                foreach (X509ChainElement ele in tmp.ChainElements)
+                X509Chain x509Chain = new X509Chain();
+                x509Chain.Build(lastCert);
+                foreach (X509ChainElement ele in x509Chain.ChainElements)
                 {
                     chains.Add(new X509CertificateParser().ReadCertificate(ele.Certificate.RawData));
                 }
@@ -237,7 +235,7 @@ namespace UniSigner
 
             for (int i = 0; i < certs.Length; i++)
             {
-                X509Certificate cert = (X509Certificate)certs[i];
+                X509Certificate cert = certs[i];
                 System.Console.WriteLine(
                   "=== Certificate " + i + " ===");
                 ShowCertificateInfo(cert, signDate.ToUniversalTime());
@@ -349,9 +347,8 @@ namespace UniSigner
 
         public static string Encrypt(string plainText, RSACryptoServiceProvider key)
         {
-            var rsa = key;
             var data = System.Text.Encoding.UTF8.GetBytes(plainText);
-            var cipherbytes = rsa.Encrypt(data, false);
+            var cipherbytes = key.Encrypt(data, false);
             var cipherText = Convert.ToBase64String(cipherbytes);
             return cipherText;
 
@@ -359,11 +356,10 @@ namespace UniSigner
 
         public static string Decrypt(string encryptedText, RSACryptoServiceProvider key)
         {
-            var rsa = key;
             var cipherbytes = Convert.FromBase64String(encryptedText);
-            var bytes = rsa.Decrypt(cipherbytes, false);
-            var cipherText = System.Text.Encoding.UTF8.GetString(bytes);
-            return cipherText;
+            var bytes = key.Decrypt(cipherbytes, false);
+            var plainText = System.Text.Encoding.UTF8.GetString(bytes);
+            return plainText;
 
         }
         public static string[] SignWithPrivateAndExtractPublicKeyToXML()
@@ -380,8 +376,8 @@ namespace UniSigner
                 store.Close();
                 if (signers.Count == 1)
                 {
-                    X509Certificate2Signature pbk = new X509Certificate2Signature(signers[0], "SHA-1");
-                    String data = Convert.ToBase64String(pbk.Sign(System.Text.Encoding.UTF8.GetBytes(signers[0].Subject)));
+                    X509Certificate2Signature pks = new X509Certificate2Signature(signers[0], "SHA-1");
+                    String data = Convert.ToBase64String(pks.Sign(System.Text.Encoding.UTF8.GetBytes(signers[0].Subject)));
                     string publickeyXML = signers[0].PublicKey.Key.ToXmlString(false);
                     string publicKeySubject = signers[0].Subject;
                     RSACryptoServiceProvider rsaVerifier = new RSACryptoServiceProvider();
