@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using System.IO;
 using System.Net;
-using System.Collections.Specialized;
 using System.Web;
 using System.Windows.Forms;
 using Logger;
@@ -48,7 +47,6 @@ namespace UniSigner
             {
                 // Initialize WebClient
                 WebClient client = new WebClient();
-                NameValueCollection nvc = new NameValueCollection();
                 client.UploadProgressChanged += new UploadProgressChangedEventHandler(c_UploadProgressChanged);
                 client.UploadFileCompleted += new UploadFileCompletedEventHandler(c_UploadFileCompleted);
 
@@ -65,7 +63,7 @@ namespace UniSigner
 
                 using (FileStream stream = new FileStream(Response.GetValue("fileSignedInDisk").ToString(), FileMode.Open, FileAccess.Read))
                 {
-                    while ((bytesRead = stream.Read(buffer, 0, 1024 * 1024)) != 0)
+                    while ((bytesRead = stream.Read(buffer, 0, buffer.Length)) != 0)
                     {
 
                         if (File.Exists(Log.GetBaseFolder() + "/split/" + "temp_" + Convert.ToString(numPackage) + ".bin"))
@@ -97,9 +95,8 @@ namespace UniSigner
 
             // Initialize WebClient
             WebClient client = new WebClient();
-            NameValueCollection nvc = new NameValueCollection();
 
-            client.UploadFileCompleted += new UploadFileCompletedEventHandler(c_UploadFileCompleted1);
+            client.UploadFileCompleted += new UploadFileCompletedEventHandler(c_UploadPackageCompleted);
             // Upload the file specified to the Upload URI
             client.UploadFileAsync(
                 new Uri(Request.UploadHandleUrl
@@ -109,7 +106,7 @@ namespace UniSigner
 
         }
 
-        private void c_UploadFileCompleted1(object sender, UploadFileCompletedEventArgs e)
+        private void c_UploadPackageCompleted(object sender, UploadFileCompletedEventArgs e)
         {
             ((WebClient)sender).Dispose();
 
