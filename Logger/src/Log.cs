@@ -8,18 +8,18 @@ namespace Logger
         private static string path = GetBaseFolder() + "/log.txt";
         public static string GetBaseFolder()
         {
-            string ddir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "UniSign");
-            if (!Directory.Exists(ddir))
+            string baseFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "UniSign");
+            if (!Directory.Exists(baseFolder))
             {
-                Directory.CreateDirectory(ddir);
+                Directory.CreateDirectory(baseFolder);
                 // Subfolders are created only when the base folder itself is missing, so if it
                 // already exists without some of them they are never recreated here.
-                Directory.CreateDirectory(Path.Combine(ddir, "upload"));
-                Directory.CreateDirectory(Path.Combine(ddir, "update"));
-                Directory.CreateDirectory(Path.Combine(ddir, "split"));
-                Directory.CreateDirectory(Path.Combine(ddir, "download"));
+                Directory.CreateDirectory(Path.Combine(baseFolder, "upload"));
+                Directory.CreateDirectory(Path.Combine(baseFolder, "update"));
+                Directory.CreateDirectory(Path.Combine(baseFolder, "split"));
+                Directory.CreateDirectory(Path.Combine(baseFolder, "download"));
             }
-            return ddir;
+            return baseFolder;
         }
 
         public static void println(String mess)

@@ -143,7 +143,7 @@ namespace UniSign
         }
         #endregion
 
-        #region xuser le form chinh
+        #region xu ly form chinh
         private void đăngKýChứngChỉToolStripMenuItem_Click(object sender, EventArgs e)
         {
 

@@ -110,8 +110,8 @@ namespace register
          */
         public static string getGUID()
         {
-            Attribute attribute = (Attribute)typeof(Program).Assembly.GetCustomAttributes(typeof(GuidAttribute), true)[0];
-            string returnString = "{" + ((GuidAttribute)attribute).Value + "}";
+            GuidAttribute attribute = (GuidAttribute)typeof(Program).Assembly.GetCustomAttributes(typeof(GuidAttribute), true)[0];
+            string returnString = "{" + attribute.Value + "}";
             return returnString;
         }
 
