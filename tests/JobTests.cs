@@ -6,6 +6,8 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Security;
+using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography.Xml;
@@ -299,6 +301,17 @@ namespace Tests
                 JArray signature = JArray.Parse(client.UploadString("https://127.0.0.1:9876/signxml",
                     "{\"data\":\"<r><data Id=\\\"data\\\">x</data></r>\",\"option\":{\"onlyGetSignature\":true}}"));
                 Assert.StartsWith("<Signature", (string)signature[0]);
+
+                // A POST without Content-Length gets Mono's own 411; the service must stay up for the next call.
+                using (TcpClient tcp = new TcpClient("127.0.0.1", 9876))
+                using (SslStream ssl = new SslStream(tcp.GetStream(), false, (s, cert, chain, errors) => true))
+                {
+                    ssl.AuthenticateAsClient("uniplugin.brinotia.vn");
+                    byte[] post = Encoding.ASCII.GetBytes("POST /publickey HTTP/1.1\r\nHost: uniplugin.brinotia.vn\r\n\r\n");
+                    ssl.Write(post, 0, post.Length);
+                    Assert.Contains("411", new StreamReader(ssl).ReadLine());
+                }
+                Thread.Sleep(500);
 
                 WebException notFound = Assert.Throws<WebException>(() => client.DownloadString("https://127.0.0.1:9876/khong-co"));
                 Assert.Equal(HttpStatusCode.NotFound, ((HttpWebResponse)notFound.Response).StatusCode);

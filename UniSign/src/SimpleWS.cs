@@ -53,11 +53,11 @@ namespace UniSign
         private void Answer(HttpListenerContext context)
         {
             HttpListenerResponse res = context.Response;
-            res.ContentType = "application/json; charset=utf-8";
-            res.AddHeader("Access-Control-Allow-Origin", "*");
-            res.AddHeader("Access-Control-Allow-Headers", "Content-Type");
             try
             {
+                res.ContentType = "application/json; charset=utf-8";
+                res.AddHeader("Access-Control-Allow-Origin", "*");
+                res.AddHeader("Access-Control-Allow-Headers", "Content-Type");
                 if (context.Request.HttpMethod != "OPTIONS")
                 {
                     byte[] answer = Encoding.UTF8.GetBytes(Call(context.Request, res));
