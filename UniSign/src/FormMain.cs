@@ -51,6 +51,8 @@ namespace UniSign
         private void thoátToolStripMenuItem_Click(object sender, EventArgs e)
         {
             ws.Stop();
+            // Mono does not end the process while the tray icon is still shown
+            notifyIcon.Visible = false;
             System.Windows.Forms.Application.Exit();
             Close();
         }
